@@ -13,6 +13,7 @@ public class ChuckSubInstance : MonoBehaviour
 {
     static int count_;
     Process chuck_;
+    string path_;
     /// Last printed values, such as "current_step" and "flag[2]"; the reader is another thread.
     readonly Dictionary<string, int> mirror_ = new();
 
@@ -60,7 +61,7 @@ while (true) {
 }
 ";
         // me.dir() finds the samples beside the code, as under Chunity.
-        string path = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", $"chuck-{Environment.ProcessId}-{Interlocked.Increment(ref count_)}");
+        string path = path_ = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", $"chuck-{Environment.ProcessId}-{Interlocked.Increment(ref count_)}");
         File.WriteAllText(path + ".ck", code);
         File.WriteAllText(path + "-bridge.ck", bridge);
         chuck_ = Process.Start(new ProcessStartInfo("chuck") { ArgumentList = { path + ".ck", path + "-bridge.ck" }, RedirectStandardInput = true, RedirectStandardOutput = true });
@@ -85,6 +86,10 @@ while (true) {
     void OnDestroy()
     {
         if (chuck_ != null && !chuck_.HasExited) chuck_.Kill();
+        if (path_ != null) {
+            File.Delete(path_ + ".ck");
+            File.Delete(path_ + "-bridge.ck");
+        }
     }
 }
 
