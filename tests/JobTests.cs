@@ -142,7 +142,7 @@ public class JobTests
         {
             for (int i = 0; i < 300 && manager.getLastStep() == index; i++) Host.Frame();
             for (int i = 0; i < 300 && manager.getLastStep() != index; i++) Host.Frame();
-            Thread.Sleep(50);
+            Thread.Sleep(100);
             return chuck.GetInt($"flag[{track}]");
         }
 

@@ -65,13 +65,13 @@ while (true) {
         File.WriteAllText(path + ".ck", code);
         File.WriteAllText(path + "-bridge.ck", bridge);
         chuck_ = Process.Start(new ProcessStartInfo("chuck") { ArgumentList = { path + ".ck", path + "-bridge.ck" }, RedirectStandardInput = true, RedirectStandardOutput = true });
-        chuck_.OutputDataReceived += (sender, line) =>
+        // A thread of its own: the thread pool can be slow to start one, and steps would come late.
+        new Thread(() =>
         {
-            string[] words = line.Data?.Split(' ');
-            if (words?.Length == 2 && int.TryParse(words[1], out int value))
-                lock (mirror_) mirror_[words[0]] = value;
-        };
-        chuck_.BeginOutputReadLine();
+            for (string line; (line = chuck_.StandardOutput.ReadLine()) != null;)
+                if (line.Split(' ') is [string name, string number] && int.TryParse(number, out int value))
+                    lock (mirror_) mirror_[name] = value;
+        }) { IsBackground = true }.Start();
         AppDomain.CurrentDomain.ProcessExit += (sender, e) => OnDestroy();
     }
 
