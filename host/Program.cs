@@ -39,6 +39,7 @@ public static class Host
         }
         foreach (Component component in GameObject.scene.SelectMany(o => o.components).ToList()) call(component, "OnDestroy");
         GameObject.scene.Clear();
+        started_.Clear();
         if (scene == "MainMenu") {
             new GameObject("MainMenu").AddComponent<MainMenu>();
             return;
