@@ -37,7 +37,7 @@ public static class Host
             Console.Error.WriteLine("unknown scene: " + scene);
             return;
         }
-        foreach (Component component in GameObject.scene.SelectMany(o => o.components).ToList()) call(component, "OnDestroy");
+        foreach (Component component in sceneComponents()) call(component, "OnDestroy");
         GameObject.scene.Clear();
         started_.Clear();
         if (scene == "MainMenu") {
@@ -81,7 +81,7 @@ public static class Host
         if (lines.TryDequeue(out string line)) apply(line);
 
         // A copy: BoardManager.Start adds a component.
-        List<Component> components = GameObject.scene.SelectMany(o => o.components).ToList();
+        List<Component> components = sceneComponents();
         foreach (Component component in components.Where(started_.Add)) call(component, "Start");
         foreach (Component component in components) call(component, "Update");
         foreach (Component component in components) call(component, "LateUpdate");
@@ -93,6 +93,8 @@ public static class Host
             show($"camera: pitch {angles.x:0} yaw {angles.y:0} distance {-main.transform.localPosition.z:0.0}", ref view_);
         }
     }
+
+    static List<Component> sceneComponents() => GameObject.scene.SelectMany(o => o.components).ToList();
 
     static void show(string text, ref string shown)
     {

@@ -61,10 +61,10 @@ while (true) {
 }
 ";
         // me.dir() finds the samples beside the code, as under Chunity.
-        string path = path_ = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", $"chuck-{Environment.ProcessId}-{Interlocked.Increment(ref count_)}");
-        File.WriteAllText(path + ".ck", code);
-        File.WriteAllText(path + "-bridge.ck", bridge);
-        chuck_ = Process.Start(new ProcessStartInfo("chuck") { ArgumentList = { path + ".ck", path + "-bridge.ck" }, RedirectStandardInput = true, RedirectStandardOutput = true });
+        path_ = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", $"chuck-{Environment.ProcessId}-{Interlocked.Increment(ref count_)}");
+        File.WriteAllText(path_ + ".ck", code);
+        File.WriteAllText(path_ + "-bridge.ck", bridge);
+        chuck_ = Process.Start(new ProcessStartInfo("chuck") { ArgumentList = { path_ + ".ck", path_ + "-bridge.ck" }, RedirectStandardInput = true, RedirectStandardOutput = true });
         // A thread of its own: the thread pool can be slow to start one, and steps would come late.
         new Thread(() =>
         {
