@@ -126,13 +126,13 @@ public class CellInfo : MonoBehaviour
         BoardManager board_manager = GameObject.Find("Board").GetComponent<BoardManager>();
         if (!is_center_cell_) {
             for (int i = 0; i < 6; ++i) {
-                // A ring cell at unit offset i takes center piece i, the one rotated toward it.
+                // A ring cell at unit offset i takes center piece i, the one rotated toward it, in
+                // place of the origin, and still takes the ring cell beyond it in direction i.
                 if (hex_coordinate_ == hex_unit_vec_[i]) {
                     GameObject center_cell = board_manager.transform.Find("Cell_0_0_0_" + i).gameObject;
                     if (center_cell) {
 						neighbor_cells_.Add(center_cell);
 					}
-					continue;
                 }
 
                 Vector3Int new_hex_coordinate = hex_coordinate_ + hex_unit_vec_[i];

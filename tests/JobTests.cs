@@ -80,6 +80,7 @@ public class JobTests
         Assert.Equal(3, neighbors("Cell_5_-5_0").Count);
         Assert.Equal(6, neighbors("Cell_2_-1_-1").Count);
         Assert.Contains(GameObject.Find("Cell_0_0_0_0"), neighbors("Cell_1_-1_0"));
+        Assert.Contains(GameObject.Find("Cell_2_-2_0"), neighbors("Cell_1_-1_0"));
     }
 
     [Fact]
