@@ -330,6 +330,8 @@ public class BoardManager : MonoBehaviour
         // e.g. with 8, step 12 becomes 4.
         int current_value = myAdvancerSyncer.GetCurrentValue();
         if (board_state_ > 0) {
+            // ChucK reads the flags as a step begins, so they are written for the next step.
+            int next_value = (current_value + 1) % 16 % board_state_;
             current_value %= board_state_;
 
             // highlighting logic only gets run when the step is different
@@ -357,7 +359,7 @@ public class BoardManager : MonoBehaviour
                     GameObject current_hexagon = board[side2? 1:0, i, current_value];
                     mouse_manager_.setHighlightingFor(current_hexagon, true);
 
-                    int current_state = current_hexagon.GetComponent<CellInfo>().getState();
+                    int current_state = board[side2? 1:0, i, next_value].GetComponent<CellInfo>().getState();
 
                     int flag = 0;
 
@@ -367,7 +369,7 @@ public class BoardManager : MonoBehaviour
                         flag = 1;
                     }
 
-                    // set the flag for sample playback
+                    // set the flag for the next step's sample playback
                     myChuck.SetIntArrayValue("flag", (uint)i, flag);
                 }
 

@@ -139,11 +139,12 @@ public class JobTests
         Host.Frame();
         ChuckSubInstance chuck = GameObject.Find("Board").GetComponent<ChuckSubInstance>();
         CellInfo cell = GameObject.Find("Cell_1_-1_0").GetComponent<CellInfo>();
+        // The flag as ChucK reads it when step index begins: no frame runs after the step before.
         int flagAt(int index, int track)
         {
-            for (int i = 0; i < 300 && manager.getLastStep() == index; i++) Host.Frame();
-            for (int i = 0; i < 300 && manager.getLastStep() != index; i++) Host.Frame();
-            Thread.Sleep(100);
+            for (int i = 0; i < 300 && manager.getLastStep() == index - 1; i++) Host.Frame();
+            for (int i = 0; i < 300 && manager.getLastStep() != index - 1; i++) Host.Frame();
+            for (int i = 0; i < 300 && chuck.GetInt("current_step") != index; i++) Thread.Sleep(1);
             return chuck.GetInt($"flag[{track}]");
         }
 
