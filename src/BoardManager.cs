@@ -303,7 +303,7 @@ public class BoardManager : MonoBehaviour
 		");
 
 		// Mirrors the ChucK global current_step (0–15) for Update.
-		myAdvancerSyncer = gameObject.AddComponent<ChuckIntSyncer>() as ChuckIntSyncer;
+		myAdvancerSyncer = gameObject.AddComponent<ChuckIntSyncer>();
 		myAdvancerSyncer.SyncInt(myChuck, "current_step");
 
     }
