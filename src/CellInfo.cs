@@ -157,12 +157,12 @@ public class CellInfo : MonoBehaviour
         }
         else {
         	// A center piece neighbours the two pieces beside it and the ring cell it faces.
-        	int my_direction = (center_cell_direction_ + 1) % 6;
-        	int direction_plus = (center_cell_direction_ + 6 - 1) % 6;
-			GameObject my_center_cell = board_manager.transform.Find("Cell_0_0_0_" + my_direction).gameObject;
-			GameObject plus_center_cell = board_manager.transform.Find("Cell_0_0_0_" + direction_plus).gameObject;
-			neighbor_cells_.Add(my_center_cell);
-			neighbor_cells_.Add(plus_center_cell);
+        	int next_direction = (center_cell_direction_ + 1) % 6;
+        	int previous_direction = (center_cell_direction_ + 6 - 1) % 6;
+			GameObject next_center_cell = board_manager.transform.Find("Cell_0_0_0_" + next_direction).gameObject;
+			GameObject previous_center_cell = board_manager.transform.Find("Cell_0_0_0_" + previous_direction).gameObject;
+			neighbor_cells_.Add(next_center_cell);
+			neighbor_cells_.Add(previous_center_cell);
 
 			Vector3Int cell_coordinate = hex_unit_vec_[center_cell_direction_];
 			int x = cell_coordinate.x;
