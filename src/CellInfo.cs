@@ -18,7 +18,7 @@ public class CellInfo : MonoBehaviour
     private int side2_index_;
 
     public Material hex_highlight_material;
-    private Material last_center_piece_material_;
+    private Material last_material_;
 
     public List<GameObject> neighbor_cells_;
 
@@ -100,15 +100,15 @@ public class CellInfo : MonoBehaviour
         }
     }
 
-    public Material getLastCenterPieceMaterial() {
-		return last_center_piece_material_;
+    public Material getLastMaterial() {
+		return last_material_;
     }
 
-    public void setLastCenterPieceMaterial(Material material) {
+    public void setLastMaterial(Material material) {
 		// The highlight material is never stored, so this holds the material to restore after
 		// unhighlighting.
 		if (material != hex_highlight_material) {
-			last_center_piece_material_ = material;
+			last_material_ = material;
 		}
     }
 

@@ -27,11 +27,11 @@ public class MouseManager : MonoBehaviour
         Renderer cell_renderer = cell.GetComponent<Renderer>();
 
         if (highlighted) {
-            cell_info.setLastCenterPieceMaterial(cell_renderer.material);
+            cell_info.setLastMaterial(cell_renderer.material);
             cell_renderer.material = cell_info.hex_highlight_material;
         }
         else if (cell_renderer.material == cell_info.hex_highlight_material) {
-            cell_renderer.material = cell_info.getLastCenterPieceMaterial();
+            cell_renderer.material = cell_info.getLastMaterial();
         }
     }
 }
