@@ -10,8 +10,8 @@ using Xunit;
 // The engine stand-in holds one loaded scene.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// One test a job of ../shared/JOBS.md, through the host's scene loader, input lines and frames.
-public class JobTests
+/// One test for each thing the game does, through the host's scene loader, input lines and frames.
+public class GameTests
 {
     static BoardManager manager => GameObject.Find("Board").GetComponent<BoardManager>();
 
